@@ -1,0 +1,13 @@
+using System;
+using System.Web;
+
+
+namespace Apply.Web.ViewModels.FrmApply_Apply
+{
+    [Serializable]
+    public class ModifyPageSettingViewModel
+    {
+        public ModifyPageSettingViewModel()
+        { }
+    }
+}
