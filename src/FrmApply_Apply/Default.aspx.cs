@@ -22,7 +22,7 @@ using Core.BaseForm;
 using Core.Model;
 using MyLibrary;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 // 專注與審核 //
 

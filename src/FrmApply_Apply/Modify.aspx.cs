@@ -21,21 +21,21 @@ namespace Apply.Web.FrmApply_Apply
 
         private List<codOutlayCodeT.Domain.DTOs.codOutlayCodeDTO> _codOutlayCode;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public tsbApplyT.Interface.Service.ItsbApplyService _tsbApplyService { get; set; }            
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public tsbApplyDtlT.Interface.Service.ItsbApplyDtlService _tsbApplyDtlService { get; set; }            
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codPlanCodeT.Interface.Service.IcodPlanCodeService _codePlanCodeService { get; set; }      
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codDepartNameT.Interface.Service.IcodDepartNameService _codDepartNameService { get; set; }
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codOutlayCodeT.Interface.Service.IcodOutlayCodeService _codOutlayCodeService { get; set; }
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codBgtOriginT.Interface.Service.IcodBgtOriginService _codBgtOriginService { get; set; }
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codAccKindNameT.Interface.Service.IcodAccKindNameService _codAccKindNameService { get; set; }
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public codBizNameT.Interface.Service.IcodBizNameService _IcodBizNameService { get; set; }
 
         #region 狀態變數宣告

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Apply.Web.FrmApply_Apply.AJAXoulApply" %>
