@@ -14,6 +14,7 @@ if [ ! -f "$root/bin/Apply.Web.dll" ] || [ -n "$(find "$root" "$PWD/stubs" -newe
 fi
 [ -f "$APPLY_DB" ] || sqlite3 "$APPLY_DB" < "$root/App_Data/schema.sql"
 run=$(mktemp -d)
+chmod 755 "$run"
 cat > "$run/nginx.conf" <<CONF
 daemon off;
 worker_processes 1;
