@@ -51,9 +51,10 @@ namespace Apply.Web.Tests
             return Regex.Matches(list, "<tr title=\"(115_\\d+)\"").Cast<Match>().Select(x => x.Groups[1].Value).ToList();
         }
 
-        private string Keys(string name, out int no)
+        /// <summary>The query string part that opens the one application of this name.</summary>
+        private string KeysQuery(string name)
         {
-            no = int.Parse(Keys(List(name)).Single().Split('_')[1]);
+            int no = int.Parse(Keys(List(name)).Single().Split('_')[1]);
             return "&Keys=" + JsonConvert.SerializeObject(new { tsbYear = 115, tsbApplyNo = no });
         }
 
@@ -133,15 +134,14 @@ namespace Apply.Web.Tests
         public void EditSavesChangedFieldsAndLines()
         {
             Add("修改前", Line("A01", "1", "1", "041001", "1000"), Line("A01", "1", "1", "025101", "500"));
-            int no;
-            string keys = Keys("修改前", out no);
-            string html = site.Get(browser, "Modify.aspx?formStatus=Edit" + keys);
+            string key = Keys(List("修改前")).Single();
+            string html = site.Get(browser, "Modify.aspx?formStatus=Edit" + KeysQuery("修改前"));
             Assert.Contains("會簽資料修改作業", html);
             html = site.PostBack(browser, html, "btnModifyApplyDtl", new Dictionary<string, string>(Line("A01", "1", "1", "025101", "700")) { { "txtEtsbApplySeq", "2" } });
             html = site.PostBack(browser, html, "btnDeleteApplyDtl", new Dictionary<string, string> { { "txtEtsbApplySeq", "1" } });
             Assert.Contains("資料更新成功", site.PostBack(browser, html, "btnSave", new Dictionary<string, string> { { "FormView1$txttsbTrustSubsidyName", "修改後" } }));
             string list = List("修改後");
-            Assert.Equal(new[] { "115_" + no }, Keys(list));
+            Assert.Equal(new[] { key }, Keys(list));
             Assert.Contains(">700<", list);
         }
 
@@ -149,8 +149,7 @@ namespace Apply.Web.Tests
         public void ViewShowsEverythingAndAllowsNoChange()
         {
             AddA01("檢視案", "2500");
-            int no;
-            string html = site.Get(browser, "Modify.aspx?formStatus=View" + Keys("檢視案", out no));
+            string html = site.Get(browser, "Modify.aspx?formStatus=View" + KeysQuery("檢視案"));
             Assert.Contains("會簽資料檢視作業", html);
             Assert.Contains("value=\"檢視案\"", html);
             Assert.Contains("name=\"FormView1$txttsbTrustSubsidyName\" disabled=\"disabled\"", html);
@@ -164,8 +163,7 @@ namespace Apply.Web.Tests
         public void DeleteRemovesTheApplication()
         {
             AddA01("刪除案");
-            int no;
-            string html = site.Get(browser, "Modify.aspx?formStatus=View&formStatus1=Delete" + Keys("刪除案", out no));
+            string html = site.Get(browser, "Modify.aspx?formStatus=View&formStatus1=Delete" + KeysQuery("刪除案"));
             Assert.Contains("會簽資料刪除作業", html);
             Assert.Contains("刪除成功", site.PostBack(browser, html, "btnDelete"));
             Assert.Empty(Keys(List("刪除案")));

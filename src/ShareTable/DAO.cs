@@ -5,39 +5,48 @@ using Core;
 
 namespace ShareTable.DAO
 {
-    /// <summary>Add 與 getData 取得的資料於 Save 時寫回資料表</summary>
-    public abstract class TableDAO<T> : IDisposable where T : new()
+    /// <summary>Add 的資料於 Save 時新增至資料表</summary>
+    public class TableDAO<T> : IDisposable where T : new()
     {
-        protected readonly List<T> added = new List<T>();
-        protected readonly List<T> loaded = new List<T>();
-
-        protected abstract void DeleteRow(T row);
+        private readonly List<T> added = new List<T>();
 
         public void Add(T row)
         {
             added.Add(row);
         }
 
-        public void Save()
+        public virtual void Save()
         {
-            loaded.ForEach(DeleteRow);
-            foreach (var row in loaded.Concat(added)) SqlHelper.Insert(typeof(T).Name, row);
+            added.ForEach(row => SqlHelper.Insert(typeof(T).Name, row));
             added.Clear();
-            loaded.Clear();
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             added.Clear();
-            loaded.Clear();
         }
     }
 
+    /// <summary>getData 取得的資料於 Save 時寫回</summary>
     public class actMainDAO : TableDAO<DBModel.actMain>
     {
-        protected override void DeleteRow(DBModel.actMain row)
+        private readonly List<DBModel.actMain> loaded = new List<DBModel.actMain>();
+
+        public override void Save()
         {
-            SqlHelper.Execute("DELETE FROM actMain WHERE acmYear = @p0 AND acmNo = @p1", row.acmYear, row.acmNo);
+            foreach (var row in loaded)
+            {
+                SqlHelper.Execute("DELETE FROM actMain WHERE acmYear = @p0 AND acmNo = @p1", row.acmYear, row.acmNo);
+                SqlHelper.Insert("actMain", row);
+            }
+            loaded.Clear();
+            base.Save();
+        }
+
+        public override void Dispose()
+        {
+            loaded.Clear();
+            base.Dispose();
         }
 
         public DBModel.actMain getData(int acmYear, int acmNo)
@@ -50,10 +59,6 @@ namespace ShareTable.DAO
 
     public class actVisaDAO : TableDAO<DBModel.actVisa>
     {
-        protected override void DeleteRow(DBModel.actVisa row)
-        {
-        }
-
         public void DelAll(int acmYear, int acmNo)
         {
             SqlHelper.Execute("DELETE FROM actVisa WHERE acmYear = @p0 AND acmNo = @p1", acmYear, acmNo);
