@@ -71,9 +71,15 @@ namespace Apply.Web.Tests
             string first = List("分頁案");
             Assert.Equal(10, Keys(first).Count);
             Assert.Contains("ItemsCount=\"11\"", first);
-            string second = site.Get(browser, "Default.aspx?MenuID=1&pageIndex=1");
+            string second = site.Get(browser, "Default.aspx?MenuID=1&pageIndex=1&selectedIndex=12");
             Assert.Single(Keys(second));
             Assert.DoesNotContain(Keys(second).Single(), Keys(first));
+            Assert.Contains("selectedIndex=0\"", second);
+            // 單位代碼不在單位檔者，列出代碼
+            Core.SqlHelper.Scalar("Data Source=" + site.db, "UPDATE tsbApply SET tsbWorkUnitNo = '9999' WHERE tsbTrustSubsidyName = '別的案'");
+            string otherUnit = site.PostBack(browser, site.Get(browser, "Default.aspx?MenuID=1"), "btnSearch2",
+                new Dictionary<string, string> { { "txttsbTrustSubsidyName", "別的案" }, { "ddltsbWorkUnitNo", "" } });
+            Assert.Contains(">9999<", otherUnit);
         }
 
         [Fact]
@@ -139,10 +145,17 @@ namespace Apply.Web.Tests
             Assert.Contains("會簽資料修改作業", html);
             html = site.PostBack(browser, html, "btnModifyApplyDtl", new Dictionary<string, string>(Line("A01", "1", "1", "025101", "700")) { { "txtEtsbApplySeq", "2" } });
             html = site.PostBack(browser, html, "btnDeleteApplyDtl", new Dictionary<string, string> { { "txtEtsbApplySeq", "1" } });
+            html = site.PostBack(browser, html, "btnModifyApplyDtl", new Dictionary<string, string>(Line("A02", "1", "1", "025101", "900")) { { "txtEtsbApplySeq", "2" } });
+            Assert.Contains("預算檔無此筆資料", html);
             Assert.Contains("資料更新成功", site.PostBack(browser, html, "btnSave", new Dictionary<string, string> { { "FormView1$txttsbTrustSubsidyName", "修改後" } }));
             string list = List("修改後");
             Assert.Equal(new[] { key }, Keys(list));
             Assert.Contains(">700<", list);
+            // 上年度結轉案移除最後一筆明細
+            Core.SqlHelper.Scalar("Data Source=" + site.db, "UPDATE tsbApply SET IsTransfer = '2' WHERE tsbTrustSubsidyName = '修改後'");
+            html = site.Get(browser, "Modify.aspx?formStatus=Edit" + KeysQuery("修改後"));
+            Assert.Contains(">700<", html);
+            Assert.Contains("會簽資料修改作業", site.PostBack(browser, html, "btnDeleteApplyDtl", new Dictionary<string, string> { { "txtEtsbApplySeq", "2" } }));
         }
 
         [Fact]

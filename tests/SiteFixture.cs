@@ -16,7 +16,7 @@ namespace Apply.Web.Tests
     {
         public static readonly string Root = FindRoot();
         public readonly string BaseUrl = "http://127.0.0.1:8190/FrmApply_Apply/";
-        private readonly string db = Path.Combine(Path.GetTempPath(), "apply-site-" + Guid.NewGuid().ToString("N") + ".db");
+        public readonly string db = Path.Combine(Path.GetTempPath(), "apply-site-" + Guid.NewGuid().ToString("N") + ".db");
         private readonly Process site;
 
         public SiteFixture()

@@ -244,7 +244,7 @@ namespace Apply.Web.FrmApply_Apply
                 {
 
                     // 檢查 參數  
-                    Regex regex = new Regex("selectedIndex=.+?");
+                    Regex regex = new Regex("selectedIndex=[^&]*");
                     if (regex.IsMatch(tmpURL))
                     {
                         tmpURLSelected = regex.Replace(tmpURL.Replace("&WIN=0", ""), "selectedIndex=" + e.Row.RowIndex);
@@ -258,14 +258,14 @@ namespace Apply.Web.FrmApply_Apply
                         string appendStr = string.Format("selectedIndex={0}", gridViewRow.RowIndex);
                         tmpURLSelected = replaceStr + connectCharactor + appendStr;
                     }
-                    // 如果 PageIndex == 0 則要執行 str.replace  "pageIndex=.+?"  -> "pageIndex=0" 
+                    // 如果 PageIndex == 0 則要執行 str.replace  "pageIndex=[^&]*"  -> "pageIndex=0" 
                     if (PageBar.PageIndex == 0)
                     {
-                        Regex regex2 = new Regex("pageIndex=.+?");
+                        Regex regex2 = new Regex("pageIndex=[^&]*");
                         if (regex2.IsMatch(tmpURLSelected)) tmpURLSelected = regex2.Replace(tmpURLSelected, "pageIndex=0");
                     }
 
-                    linkSelect.NavigateUrl = Server.HtmlEncode(tmpURLSelected);
+                    linkSelect.NavigateUrl = tmpURLSelected;
                 }
 
                 if (PageBar.SelectedIndex == gridViewRow.RowIndex)
@@ -453,7 +453,7 @@ namespace Apply.Web.FrmApply_Apply
             var item = from x in _codDepartName
                        where x.dptCode == tsbWorkUnitNo
                        select x;
-            return item.FirstOrDefault().dptName;
+            return item.FirstOrDefault()?.dptName ?? tsbWorkUnitNo;
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace Apply.Web.FrmApply_Apply
 
             if ((CarryOver ?? "0") == "1" || (CarryOver ?? "0") == "2")
             {
-                tmpSelectYear = _tsbApplyDtl.FirstOrDefault().tsbOutlayYear;
+                tmpSelectYear = _tsbApplyDtl.FirstOrDefault()?.tsbOutlayYear ?? _tsbApply.tsbBgtYear;
             }
 
             IEnumerable<codOutlayCodeT.Domain.DTOs.codOutlayCodeDTO> codOutlayCode = _codOutlayCodeService.SelectAllData().
@@ -855,6 +855,22 @@ setTimeout(function(){
                     return;
                 }
 
+               // 檢查預算檔是否有此筆資料，通過後才寫入此筆明細
+               short myyear = Convert.ToInt16(Session["default_Year"].ToString());
+
+               bool hasBudget = shareFunction01.fun03.ChekhavebgtBudget(
+                    myyear, //傳入本年度年度
+                    keyValue["tsbPlanCode"].ToString(), //傳入計畫代號
+                    keyValue["codBgtOrigin"].ToString(), //傳入預算來源
+                    keyValue["codAccKindName"].ToString(),  //傳入科目節編號
+                    (CarryOver ?? "0") != "2" ? Request[this.ddloulOutlayCode.ClientID].ToString() : p_tsbApplyDtlDTO.tsbOutlayCode //傳入用途別代碼
+                     );
+               if (!hasBudget)
+               {
+                   JavaScriptExt.Alert("預算檔無此筆資料，請檢查");
+                   return;
+               }
+
                 if ((CarryOver ?? "0") != "2")
                     p_tsbApplyDtlDTO.tsbOutlayCode = Request[this.ddloulOutlayCode.ClientID].ToString();
                 p_tsbApplyDtlDTO.tsbMoney = StrFun.atoi(txtEtsbMoney.Text);
@@ -865,26 +881,6 @@ setTimeout(function(){
                 p_tsbApplyDtlDTO.tsbBgtDepCode = keyValue["codDepartName"].ToString(); 
                 p_tsbApplyDtlDTO.tsbMemOfLegislative = keyValue["EtsbBgtDepCode"].ToString(); 
                 p_tsbApplyDtlDTO.tsbBizCode = keyValue["codBiz"].ToString(); 
-
-
-               // 檢查預算檔是否有此筆資料
-
-                
-                  
-               short myyear = Convert.ToInt16(Session["default_Year"].ToString());
-
-               bool hasBudget = shareFunction01.fun03.ChekhavebgtBudget(
-                    myyear, //傳入本年度年度
-                    p_tsbApplyDtlDTO.tsbPlanCode, //傳入計畫代號
-                    p_tsbApplyDtlDTO.tsbBgtSourceCode, //傳入預算來源
-                    p_tsbApplyDtlDTO.tsbAccKind,  //傳入科目節編號
-                    p_tsbApplyDtlDTO.tsbOutlayCode //傳入用途別代碼
-                     );
-               if (!hasBudget)
-               {
-                   JavaScriptExt.Alert("預算檔無此筆資料，請檢查");
-                   return;
-               }
 
 
                 GridView1.DataSource = _tsbApplyDtl.AsEnumerable();
