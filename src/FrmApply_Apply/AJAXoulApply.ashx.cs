@@ -44,23 +44,23 @@ namespace Apply.Web.FrmApply_Apply
             }
         }
         
-        public string getoulayJSONString(string tmpPlanCode,int tmpYear)
+        public string getoulayJSONString(string tmpOutlayKind,int tmpYear)
         {
             DataTable tmpDT = new DataTable();
             List<DDLOutlayCodeItem> tmpcodOutlayCodeItem = new List<DDLOutlayCodeItem>();
             ResultClass tmpResult = new ResultClass();
-            if (tmpPlanCode.Equals("0")) {
+            if (tmpOutlayKind.Equals("0")) {
                 tmpDT = new codOutlayCodeT.Biz.codOutlayCodeTBase01().getOulayDataForKindNot12(tmpYear);     
             }
-            else if (tmpPlanCode.Equals("1"))
+            else if (tmpOutlayKind.Equals("1"))
             {
                 tmpDT = new codOutlayCodeT.Biz.codOutlayCodeTBase01().getOulayDataForKind1(tmpYear);       
             }
-            else if (tmpPlanCode.Equals("2"))
+            else if (tmpOutlayKind.Equals("2"))
             {
                 tmpDT = new codOutlayCodeT.Biz.codOutlayCodeTBase01().getOulayDataForKind2(tmpYear);       
             }
-            else if (tmpPlanCode.Equals("3"))
+            else if (tmpOutlayKind.Equals("3"))
             {
                 tmpDT = new codOutlayCodeT.Biz.codOutlayCodeTBase01().getOulayDataForKindNotALL(tmpYear);       
             }

@@ -42,12 +42,12 @@ namespace Apply.Web.FrmApply_Apply
             {
                 List<tsbApply> tmpLS_tsbApply = JsonConvert.DeserializeObject<List<tsbApply>>(param1);
 
-                string tmpJSONString = getapplyDtluseOulaycode(tmpLS_tsbApply, tmpUserName);
+                string tmpJSONString = setApplyPassFlag(tmpLS_tsbApply, tmpUserName);
                 context.Response.Write(tmpJSONString);
             }
         }
 
-        public string getapplyDtluseOulaycode(List<tsbApply> tmpLS_tsbApply, string tmpPassUser)
+        public string setApplyPassFlag(List<tsbApply> tmpLS_tsbApply, string tmpPassUser)
         {
             ResultClass tmpResult = new ResultClass();
             // Transaction
@@ -62,7 +62,7 @@ namespace Apply.Web.FrmApply_Apply
                             IsCheck = "1";
                         }
 
-                        var S = new tsbApplyTBase01().Update_tsbPassFlag(ToolsFun.StrFun.atoi(X.Year),
+                        new tsbApplyTBase01().Update_tsbPassFlag(ToolsFun.StrFun.atoi(X.Year),
                             ToolsFun.StrFun.atoi(X.ApplyNo), IsCheck, tmpPassUser);
                     }
 
