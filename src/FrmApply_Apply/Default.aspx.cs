@@ -133,9 +133,9 @@ namespace Apply.Web.FrmApply_Apply
             {
                 Label lbltsbLastApplyWordNum = gvr.FindControl("lbltsbLastApplyWordNum") as Label; // 先行申請文號
                 if(lbltsbLastApplyWordNum.Text== "()") lbltsbLastApplyWordNum.Text = "";
-                int tsbBgtYear = DBConver.ToInt((gvr.FindControl("lbltsbYear") as Label).Text); // Year
-                int tsbYear = DBConver.ToInt((gvr.FindControl("lbltsbBgtYear") as Label).Text); // BgtYear
-                if (!(tsbBgtYear == tsbYear))
+                int tsbYear = DBConver.ToInt((gvr.FindControl("lbltsbYear") as Label).Text); // Year
+                int tsbBgtYear = DBConver.ToInt((gvr.FindControl("lbltsbBgtYear") as Label).Text); // BgtYear
+                if (!(tsbYear == tsbBgtYear))
                     gvr.SetControlsEnable("chktsbPassFlag", false);
             }
             
@@ -143,7 +143,7 @@ namespace Apply.Web.FrmApply_Apply
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            // 取得 ViewModel Section 370
+            // 取得 ViewModel
             if (PageSetting == null)
             {
                 PageSetting = WebPage.GetPageSettingsByModel<Apply.Web.ViewModels.FrmApply_Apply.DefaultPageSettingViewModel>(GetType().BaseType.Name);
@@ -221,8 +221,6 @@ namespace Apply.Web.FrmApply_Apply
         /// </summary>
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-            GridView gridView = (GridView)sender;
-
             // 取得[資料列橫項]
             GridViewRow gridViewRow = e.Row;
 
@@ -271,7 +269,7 @@ namespace Apply.Web.FrmApply_Apply
                 if (PageBar.SelectedIndex == gridViewRow.RowIndex)
                     linkSelect.Text = "V";
                 string tsbApplyNo = item.tsbYear + "_" + item.tsbApplyNo;
-                gridViewRow.SetControlToolTip(tsbApplyNo.ToString());
+                gridViewRow.SetControlToolTip(tsbApplyNo);
             }
         }        
 
@@ -357,12 +355,12 @@ namespace Apply.Web.FrmApply_Apply
                 foreach (Control ctrl in pnlSearch.Controls)
                 {
                     string ControlName = ctrl.ClientID.Substring(3);
-                    KeyValuePair<string, string> Control = (from x in Search where x.Key.Contains(ControlName) select x).FirstOrDefault();
+                    KeyValuePair<string, string> searchItem = (from x in Search where x.Key.Contains(ControlName) select x).FirstOrDefault();
 
                     if (ctrl is TextBox)
-                        (ctrl as TextBox).Text = Control.Value;
+                        (ctrl as TextBox).Text = searchItem.Value;
                     if (ctrl is DropDownList)
-                        (ctrl as DropDownList).SelectedValue = Control.Value;
+                        (ctrl as DropDownList).SelectedValue = searchItem.Value;
                 }
             }
         }
@@ -464,7 +462,6 @@ namespace Apply.Web.FrmApply_Apply
         /// <returns></returns>
         public string PlanCodeFormat(string tsbPlanCode,string BgtYear)
         {
-            int Year = Session["default_Year"].atoi();
             int tmpBgtYear = ToolsFun.StrFun.atoi(BgtYear);
             if (tsbPlanCode.Equals("")) return "";
             if (tmpLS_codPlanCode == null)
@@ -472,14 +469,14 @@ namespace Apply.Web.FrmApply_Apply
                 tmpLS_codPlanCode = _codePlanCodeService.SelectAllData().ToList();
             }
 
-            var codPlanCodec = from x in tmpLS_codPlanCode
+            var codPlanCode = from x in tmpLS_codPlanCode
                                where x.plnPlanCode == tsbPlanCode
                                    & x.codCodeVer== tmpBgtYear
                                select x;
-            codPlanCodeDTO tmpcodPlanCodec = codPlanCodec.FirstOrDefault();
+            codPlanCodeDTO tmpcodPlanCode = codPlanCode.FirstOrDefault();
 
-            if (tmpcodPlanCodec==null) return tsbPlanCode;
-            else return "[" + tsbPlanCode + "] " + tmpcodPlanCodec.plnPlanName;
+            if (tmpcodPlanCode==null) return tsbPlanCode;
+            else return "[" + tsbPlanCode + "] " + tmpcodPlanCode.plnPlanName;
         }
     }
 }
