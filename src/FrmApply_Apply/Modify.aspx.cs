@@ -36,7 +36,7 @@ namespace Apply.Web.FrmApply_Apply
         [Unity.Dependency]
         public codAccKindNameT.Interface.Service.IcodAccKindNameService _codAccKindNameService { get; set; }
         [Unity.Dependency]
-        public codBizNameT.Interface.Service.IcodBizNameService _IcodBizNameService { get; set; }
+        public codBizNameT.Interface.Service.IcodBizNameService _codBizNameService { get; set; }
 
         #region 狀態變數宣告
 
@@ -170,7 +170,7 @@ namespace Apply.Web.FrmApply_Apply
                     ActionForEdit();
                     System.Data.DataTable myDataTable = new tsbApplyDtlT.Biz.tsbApplyDtlTBase01().getApplyDtlDataByYearAndNo(Keys.tsbYear,Keys.tsbApplyNo);
                     _tsbApplyDtl = tsbApplyDtlT.DAT.tsbApplyDtlT02.ToList<tsbApplyDtlT.Domain.DTOs.tsbApplyDtlDTO>(myDataTable).ToList();
-                    GridView1.DataSource = _tsbApplyDtl.AsEnumerable();
+                    GridView1.DataSource = _tsbApplyDtl;
                     GridView1.DataBind();
                 }
                 else
@@ -404,10 +404,10 @@ namespace Apply.Web.FrmApply_Apply
             IEnumerable<codAccKindNameT.Domain.DTOs.codAccKindNameDTO> codAccKindName = this._codAccKindNameService.SelectAllData();
             SetDropDownValue("ddlcodAccKindName", "accKindName", "accKind", codAccKindName);
 
-            IEnumerable<codBizNameT.Domain.DTOs.codBizNameDTO> codBizcodBizSome = _IcodBizNameService.SelectAllData().
+            IEnumerable<codBizNameT.Domain.DTOs.codBizNameDTO> codBizName = _codBizNameService.SelectAllData().
             Where<codBizNameT.Domain.DTOs.codBizNameDTO>(x => x.codCodeVer == tmpSelectYear);
 
-            SetDropDownValue("ddlcodBiz", "BizName", "BizCode", codBizcodBizSome);
+            SetDropDownValue("ddlcodBiz", "BizName", "BizCode", codBizName);
         }
 
         public void SetDropDownValue(string objName, string text, string value, IEnumerable<object> dataSource)
@@ -429,7 +429,7 @@ namespace Apply.Web.FrmApply_Apply
         protected void btnSave_Click(object sender, EventArgs e)
         {
             //處理Stored Procedure
-            bool boolbfEditType12a_Replace = false;
+            bool boolReplaceStoredProcedure = false;
 
             // 取得Div內控制項目資料值
             Dictionary<string, string> keyValue = new Dictionary<string, string>();
@@ -483,7 +483,7 @@ namespace Apply.Web.FrmApply_Apply
                         _tsbApplyService.NewData(tsbApply);
 
                         #region Sql2
-                        if (boolbfEditType12a_Replace)
+                        if (boolReplaceStoredProcedure)
                         {
                             actMainDAO am = new actMainDAO();
                            DBModel.actMain aMain = new DBModel.actMain();
@@ -531,7 +531,7 @@ namespace Apply.Web.FrmApply_Apply
                             _tsbApplyDtlService.NewData(_tsbApplyDtl);
 
                             //將之前寫到sp的功能改寫到程式中
-                            if (boolbfEditType12a_Replace)
+                            if (boolReplaceStoredProcedure)
                             {
                                actVisaDAO av = new actVisaDAO();
 
@@ -582,7 +582,7 @@ namespace Apply.Web.FrmApply_Apply
                         _tsbApplyService.EditData(tsbApply, KeysOld.tsbYear, KeysOld.tsbApplyNo);
 
                         #region 將之前寫到sp的功能改寫到程式中
-                        if (boolbfEditType12a_Replace)
+                        if (boolReplaceStoredProcedure)
                         {
                             actMainDAO am = new actMainDAO();
                             DBModel.actMain aMain = am.getData(KeysOld.tsbYear, KeysOld.tsbApplyNo);
@@ -628,7 +628,7 @@ namespace Apply.Web.FrmApply_Apply
                         _tsbApplyDtlService.EditData2(tDtl, KeysOld.tsbYear, KeysOld.tsbApplyNo);
 
                         #region 將之前寫到sp的功能改寫到程式中
-                        if (boolbfEditType12a_Replace)
+                        if (boolReplaceStoredProcedure)
                         {
                            actVisaDAO av = new actVisaDAO();
 
@@ -825,7 +825,7 @@ setTimeout(function(){
 
             _tsbApplyDtl.Add(_tsbApplyDtlDTO);
 
-            GridView1.DataSource = _tsbApplyDtl.AsEnumerable();
+            GridView1.DataSource = _tsbApplyDtl;
             GridView1.DataBind();
 
 
@@ -883,7 +883,7 @@ setTimeout(function(){
                 p_tsbApplyDtlDTO.tsbBizCode = keyValue["codBiz"].ToString(); 
 
 
-                GridView1.DataSource = _tsbApplyDtl.AsEnumerable();
+                GridView1.DataSource = _tsbApplyDtl;
                 GridView1.DataBind();
 
                 TextBox txttsbMoney = FormView1.FindControl("txttsbMoney") as TextBox;
@@ -912,7 +912,7 @@ setTimeout(function(){
 
                 _tsbApplyDtl.Remove(p_tsbApplyDtlDTO);
 
-                GridView1.DataSource = _tsbApplyDtl.AsEnumerable();
+                GridView1.DataSource = _tsbApplyDtl;
                 GridView1.DataBind();
 
                 TextBox txttsbMoney = FormView1.FindControl("txttsbMoney") as TextBox;
@@ -964,20 +964,20 @@ setTimeout(function(){
                 return tmpValue;
             }
 
-            string order = "";
+            string codeText = "";
 
             var ddl = form1.FindControl(tmpddlName) as DropDownList;
-            order = ddl.Items.FindByValue(tmpValue).Text.Replace("]", "").Replace("[", "");
+            codeText = ddl.Items.FindByValue(tmpValue).Text.Replace("]", "").Replace("[", "");
 
-            return order;
+            return codeText;
         }
         public string ConverDate_ADtoROC(object tmpDate)
         {
             string[] computedate = tmpDate.ToString().Split('/');
 
-            if (computedate[0].Length == 4 && computedate[0].ToString() != "0001")
+            if (computedate[0].Length == 4 && computedate[0] != "0001")
             {
-                computedate[0] = (StrFun.atoi(computedate[0].ToString()) - 1911).ToString();
+                computedate[0] = (StrFun.atoi(computedate[0]) - 1911).ToString();
                 return computedate[0] + "/" + computedate[1] + "/" + computedate[2];
             }
             else
